@@ -1,0 +1,8 @@
+public enum Direction
+{
+    Down,
+    Up,
+    Left,
+    Right,
+    None
+}

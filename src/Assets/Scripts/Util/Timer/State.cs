@@ -1,0 +1,28 @@
+using UnityEngine;
+
+public delegate void StateEvent();
+
+public class Transition
+{
+    public TransitonCondition condition;
+    public State toStateTransition;
+}
+
+public abstract class State
+{
+    public Transition[] transitions;
+
+    public abstract void Update();
+
+    public event StateEvent stateEnterEvent;
+
+    public virtual void OnEnter()
+    {
+        if (stateEnterEvent != null)
+            stateEnterEvent();
+    }
+
+    public virtual void OnExit()
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class DynamicSpriteSorter : SpriteSorter
+{
+	void LateUpdate() {
+		sr.sortingOrder = GetLayerOrder (transform);
+	}
+}

@@ -1,0 +1,5 @@
+public interface ISavable{
+    string SaveKey();
+    object GetSaveData();
+    void SetLoadData(object loadData);
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+using UnityEngine.AI;
+
+public interface PersueStateParent{
+	Transform Target();
+	NavMeshAgent Agent();
+	void OnPlace();
+}

@@ -1,0 +1,2 @@
+public delegate bool TransitonCondition();
+public delegate void StateEvent();

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public interface IJournal{
+	void SetVisible(bool visible);
+}
