@@ -1,6 +1,5 @@
 using UnityEngine;
 
-public delegate void StateEvent();
 
 public class Transition
 {
