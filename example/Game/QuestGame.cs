@@ -97,7 +97,7 @@ public class QuestGame
                 if (!r.enabled) continue;
                 SpriteRenderer sr = r as SpriteRenderer;
                 TextMesh text = t.GetComponent<TextMesh>();
-                if (sr != null) shows += " sprite=" + (sr.sprite == null ? "none" : sr.sprite.name) + " " + sr.color;
+                if (sr != null) shows += " sprite=" + (sr.sprite == null ? "none" : sr.sprite.name) + (sr.color.Equals(Color.white) ? "" : " " + sr.color);
                 if (text != null) shows += " text=\"" + text.text + "\" " + text.color;
                 shows += " order=" + r.sortingOrder;
             }
