@@ -23,11 +23,11 @@ public class QuestGame
             Console.WriteLine(game.Command(line));
     }
 
-    public QuestGame(int seed = 1)
+    public QuestGame()
     {
         Engine.Reset();
         Engine.frameStep = frameStep;
-        UnityEngine.Random.InitState(seed);
+        UnityEngine.Random.InitState(1);
 
         GameObject saver = new GameObject("GlobalSaver");
         saver.AddComponent<GlobalSaver>();
@@ -311,7 +311,7 @@ public class QuestGame
         ring.AddComponent<BoxCollider2D>().size = new Vector2(1.6f, 1.6f);
     }
 
-    void Teleporter(Vector3 at, string scene, Vector3 start)
+    static void Teleporter(Vector3 at, string scene, Vector3 start)
     {
         Teleporter teleporter = Clickable(Make("Teleporter", null, at), "Teleporter").AddComponent<Teleporter>();
         teleporter.scene = scene;

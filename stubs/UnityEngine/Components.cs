@@ -114,10 +114,9 @@ namespace UnityEngine
         float sourceVolume = 1;
 
         public AudioClip clip;
-        public bool isPlaying { get; private set; }
         public float volume { get { return sourceVolume; } set { sourceVolume = Mathf.Clamp(value, 0, 1); } }
 
-        public void Play() { isPlaying = clip != null; }
+        public void Play() { }
     }
 
     public class TextAsset : Object
@@ -148,7 +147,7 @@ namespace UnityEngine
     // Orthographic, looking along +z; the screen's centre is the camera's x and y.
     public class Camera : Behaviour
     {
-        public float orthographicSize = 5;
+        const float orthographicSize = 5;
 
         public static Camera main
         {
