@@ -174,9 +174,9 @@ public class QuestGame
 
         GameObject dante = Make("Dante", null, new Vector3(10, 0, 9.5f));
         Npc(dante);
-        Dante barrier = Saved(dante.AddComponent<Dante>());
-        barrier.activationKey = "Dante";
-        barrier.barrier = Sprite(Make("Barrier", null, PositionAligner.GetPlanePosition(new Vector3(11, 0, 10))), "Barrier").gameObject;
+        Dante guard = Saved(dante.AddComponent<Dante>());
+        guard.activationKey = "Dante";
+        guard.barrier = Sprite(Make("Barrier", null, PositionAligner.GetPlanePosition(new Vector3(11, 0, 10))), "Barrier").gameObject;
 
         Teleporter(new Vector3(12.5f, 0, 9.8f), "Forest", new Vector3(5, 0, 5));
     }
