@@ -137,8 +137,7 @@ namespace UnityEngine
 
         internal bool Holds(Vector2 point)
         {
-            Vector3 scale = transform.localScale;
-            for (Transform t = transform.parent; t != null; t = t.parent) scale = Vector3.Scale(scale, t.localScale);
+            Vector3 scale = transform.lossyScale;
             Vector3 center = transform.position + Vector3.Scale(offset, scale);
             return Mathf.Abs(point.x - center.x) <= Mathf.Abs(size.x * scale.x) / 2 && Mathf.Abs(point.y - center.y) <= Mathf.Abs(size.y * scale.y) / 2;
         }

@@ -216,7 +216,7 @@ namespace UnityEngine
             Engine.Refresh(gameObject);
         }
 
-        Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
+        internal Vector3 lossyScale { get { return parentTransform == null ? localScale : Vector3.Scale(parentTransform.lossyScale, localScale); } }
 
         public Vector3 position
         {
