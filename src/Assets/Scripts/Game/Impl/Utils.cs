@@ -3,8 +3,8 @@ using UnityEngine;
 public class Utils
 {
 
-    public static readonly float cosA = Mathf.Cos(70.0f * Mathf.Deg2Rad);
-    public static readonly float sinA = Mathf.Sin(70.0f * Mathf.Deg2Rad);
+    public static readonly float cosA = Mathf.Cos(angle * Mathf.Deg2Rad);
+    public static readonly float sinA = Mathf.Sin(angle * Mathf.Deg2Rad);
     private const float angle = 70.0f;
 
     public static string directionAlias = "direction";
@@ -27,13 +27,12 @@ public class Utils
 
     public static float VectorToAngle(Vector3 v, bool invertX = false)
     {
-        float ang = Mathf.Atan2(invertX? v.x : -v.x ,  v.z) * Mathf.Rad2Deg;
-        return ang;
+        return Mathf.Atan2(invertX? v.x : -v.x ,  v.z) * Mathf.Rad2Deg;
     }
 
     public static Direction AngleToDirection(float angle)
     {
-        angle = Utils.GetHomoAngle(angle);
+        angle = GetHomoAngle(angle);
         if (angle < -135)
         {
             return Direction.Down;
@@ -58,7 +57,6 @@ public class Utils
 
     public static Direction VectorToDirection(Vector3 v)
     {
-        var ang = Utils.VectorToAngle(v);
-        return AngleToDirection(ang);
+        return AngleToDirection(VectorToAngle(v));
     }
 }
