@@ -191,13 +191,12 @@ public class DialogController : Singleton<DialogController>
     bool EvaluateCondition(string condition)
     {
         string[] splits = condition.Split();
-        QuestController qc = Singleton<QuestController>.instance;
 
         if (conditions.ContainsKey(splits[0])) {
             return conditions[splits[0]](splits);
         } else
         {
-            return MathComparision((int)GetValue(splits[0]), (int)GetValue(splits[2]), splits[1]);
+            return MathComparision(GetValue(splits[0]), GetValue(splits[2]), splits[1]);
         }
 
     }
@@ -215,7 +214,7 @@ public class DialogController : Singleton<DialogController>
         }
     }
 
-    object GetValue(string variable)
+    int GetValue(string variable)
     {
         if (variable[0] == '$')
         {
@@ -291,17 +290,17 @@ public class DialogController : Singleton<DialogController>
 
     bool ConditionNoQuest(string[] splits)
     {
-        return !Singleton<QuestController>.instance.HasQuest((splits[1]));
+        return !Singleton<QuestController>.instance.HasQuest(splits[1]);
     }
 
     bool ConditionQuestNotOpened(string[] splits)
     {
-        return !Singleton<QuestController>.instance.QuestOpened((splits[1]));
+        return !Singleton<QuestController>.instance.QuestOpened(splits[1]);
     }
 
     bool ConditionQuestOpened(string[] splits)
     {
-        return Singleton<QuestController>.instance.QuestOpened((splits[1]));
+        return Singleton<QuestController>.instance.QuestOpened(splits[1]);
     }
 
     bool ConditionItemAmount(string[] splits)
@@ -321,7 +320,7 @@ public class DialogController : Singleton<DialogController>
 
     bool ConditionQuestClosed(string[] splits)
     {
-        return Singleton<QuestController>.instance.QuestClosed((splits[1]));
+        return Singleton<QuestController>.instance.QuestClosed(splits[1]);
     }
 
     #endregion
