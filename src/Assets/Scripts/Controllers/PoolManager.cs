@@ -39,7 +39,7 @@ public class PoolManager : Singleton<PoolManager>
         Poolable poolable = prefab.GetComponent<Poolable>();
         if (poolable == null || !pool.ContainsKey(poolable.poolTag) || pool[poolable.poolTag].Count == 0)
         {
-            GameObject gameObject = Instantiate<GameObject>(prefab, position, Quaternion.identity);
+            GameObject gameObject = Instantiate(prefab, position, Quaternion.identity);
             if (poolable != null)
                 gameObject.GetComponent<Poolable>().OnExitPool();
             return gameObject;

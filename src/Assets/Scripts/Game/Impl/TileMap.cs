@@ -278,8 +278,7 @@ public class TileMap : MonoBehaviour {
     {
         int x = Mathf.RoundToInt(parameters.position.x);
         int z = Mathf.RoundToInt(parameters.position.z);
-        int index = x + sizeX * z;
-        return index;
+        return x + sizeX * z;
     }
 
     void RegenerateGroundMesh()
@@ -308,7 +307,7 @@ public class TileMap : MonoBehaviour {
 
                     var v0 = new Vector3(x, 0, z);
                     generator.Clear();
-                    generator.SetVec(new Vector3(v0.x, v0.y, v0.z));
+                    generator.SetVec(v0);
                     generator.SetVec(new Vector3(v0.x, v0.y, v0.z + 1));
                     generator.SetVec(new Vector3(v0.x + 1, v0.y, v0.z + 1));
                     generator.SetVec(new Vector3(v0.x + 1, v0.y, v0.z));
