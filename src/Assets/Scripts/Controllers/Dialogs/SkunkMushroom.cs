@@ -6,7 +6,7 @@ public class SkunkMushroom : DamagableUI
 {
     private const float showTime = 0.2f;
 
-    private Transform p;
+    private Transform player;
     private bool insideVision;
     private GameObject skunkChild;
     private float skunkScale;
@@ -24,14 +24,14 @@ public class SkunkMushroom : DamagableUI
     protected override void Start()
     {
         base.Start();
-        p = Singleton<Player>.instance.transform;
+        player = Singleton<Player>.instance.transform;
     }
 
     protected override void Update()
     {
         base.Update();
 
-        Vector3 dif = p.position - transform.position;
+        Vector3 dif = player.position - transform.position;
         if (Mathf.Abs(dif.x) < 4f && Mathf.Abs(dif.z) < 3f)
         {
             if (!insideVision)
