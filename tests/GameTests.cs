@@ -7,7 +7,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// The game's jobs, played through example/Game as its commands do.
+// What the game does, played through example/Game as its commands do.
 public class GameTests
 {
     readonly QuestGame game = new QuestGame();
@@ -67,7 +67,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G1_WalkToTheClickedGround()
+    public void WalkToTheClickedGround()
     {
         Wait(0.1f);
         float cameraX = Camera.main.transform.position.x;
@@ -92,7 +92,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G2_TalkToAnNpc()
+    public void TalkToAnNpc()
     {
         Wait(0.1f);
         ClickOn("Granny");
@@ -116,7 +116,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G3_DialogsDriveQuestsAndVariables()
+    public void DialogsDriveQuestsAndVariables()
     {
         Wait(0.1f);
         ClickOn("Dante");
@@ -128,7 +128,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G4_GrannysErrands()
+    public void GrannysErrands()
     {
         Wait(0.1f);
         InventoryController inventory = Singleton<InventoryController>.instance;
@@ -155,7 +155,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G5_StrikeOnTheCombatRing()
+    public void StrikeOnTheCombatRing()
     {
         Wait(0.1f);
         ClickOn("Dummy");
@@ -185,7 +185,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G6_TrainingDummy()
+    public void TrainingDummy()
     {
         Wait(0.1f);
         DamagableUI dummy = GameObject.Find("Dummy").GetComponent<DamagableUI>();
@@ -202,7 +202,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G7_Rats()
+    public void Rats()
     {
         Wait(0.1f);
         Command("takequest Rabbit_Rats");
@@ -231,7 +231,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G8_SkunkMushroomFace()
+    public void SkunkMushroomFace()
     {
         Wait(0.1f);
         Transform face = GameObject.Find("SkunkMushroom").transform.FindChild("SkunkVFX");
@@ -254,7 +254,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G9_DanteRemovesTheBarrier()
+    public void DanteRemovesTheBarrier()
     {
         Wait(0.1f);
         Assert.NotNull(GameObject.Find("Barrier"));
@@ -264,7 +264,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G10_TravelKeepsEverySavable()
+    public void TravelKeepsEverySavable()
     {
         Wait(0.1f);
         Command("takequest Granny");
@@ -302,7 +302,7 @@ public class GameTests
     }
 
     [Fact]
-    public void G11_AmbientMusicFades()
+    public void AmbientMusicFades()
     {
         AudioSource music = GlobalSaver.instance.GetComponent<AudioSource>();
         Wait(0.5f);

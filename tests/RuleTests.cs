@@ -5,7 +5,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// The rules that the jobs rest on.
+// The rules that the game and the level builder rest on.
 public class RuleTests
 {
     static void Command(string command)

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The world builder's jobs, through TileMap and TileBrush as example/WorldBuilder calls them.
+// What the level builder does, through TileMap and TileBrush as example/WorldBuilder calls them.
 public class WorldTests
 {
     readonly WorldBuilder builder = new WorldBuilder();
@@ -27,7 +27,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void W1_SetUp()
+    public void AddingAMapSetsItUp()
     {
         Assert.Equal(64, map.tiles0.Length);
         Assert.Equal(64, map.plants.Length);
@@ -37,7 +37,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void W2_DrawOnEachLayer()
+    public void DrawOnEachLayer()
     {
         Do("tile 1 0", "at 2 3", "layer middle", "tile 2 1", "at 2 3", "layer top", "at 0 0");
         Assert.True(Has(map.tiles0, 2, 3, 1, 0));
@@ -53,7 +53,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void W3_Erase()
+    public void Erase()
     {
         Do("tile 1 0", "at 1 1", "at 2 2", "mode plant", "at 1 1", "mode decal", "at 1 1");
         Do("mode erase", "at 2 2");
@@ -68,7 +68,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void W4_FillTheConnectedCells()
+    public void FillTheConnectedCells()
     {
         Do("tile 1 0");
         for (int z = 0; z < 8; z++) Do("at 3 " + z);
@@ -87,7 +87,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void W5_PlantsStandAndDecalsLie()
+    public void PlantsStandAndDecalsLie()
     {
         Do("tile 1 0", "mode plant", "sprite 0", "at 2 2", "at 2 5", "mode decal", "sprite 2", "at 4 4");
         Vector3[] plants = Mesh("Plants").vertices;
@@ -103,7 +103,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void W6_MoveAndResize()
+    public void MoveAndResize()
     {
         Do("tile 1 0", "at 0 0", "mode plant", "at 7 7");
         Do("move 1 0", "move 0 1");
@@ -116,7 +116,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void W7_BrushPreview()
+    public void BrushPreview()
     {
         TileBrush brush = map.tileBrush;
         MeshRenderer shown = brush.GetComponent<MeshRenderer>();
@@ -140,7 +140,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void W8_Gizmos()
+    public void Gizmos()
     {
         Do("tile 1 0", "mode plant", "at 2 2");
         string[] always = builder.Command("gizmos").Split('\n');
