@@ -62,7 +62,7 @@ public class WorldBuilder
     }
 
     // the UV rect of an atlas cell, counted from the top left; y is its top edge and the height runs down,
-    // as TileBrush's preview and TileManager's ground mesh read it (y - height is the bottom)
+    // as TileBrush's preview and TileMap's ground mesh read it (y - height is the bottom)
     public static Rect CellRect(int x, int y)
     {
         return new Rect(x / 4f, 1 - y / 4f, 1 / 4f, 1 / 4f);
