@@ -140,7 +140,7 @@ public class WorldTests
     }
 
     [Fact]
-    public void Gizmos()
+    public void GizmosShowTheGridPlantsAndBrush()
     {
         Do("tile 1 0", "mode plant", "at 2 2");
         string[] always = builder.Command("gizmos").Split('\n');
